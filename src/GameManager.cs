@@ -83,11 +83,11 @@ public class GameManager : MonoBehaviour
         Instance = this;
         CurrentGameState = GameState.PreStart;
 
-        // Zero means no level saved yet; the stored value becomes 1, but this call still asks for
-        // level 0.
+        // Zero means no level saved yet, so level 1 is stored and played.
         int currentLevel = PlayerPrefs.GetInt("CurrentLevel");
         if (currentLevel == 0)
         {
+            currentLevel = 1;
             PlayerPrefs.SetInt("CurrentLevel", 1);
         }
         Application.targetFrameRate = 300;
@@ -175,8 +175,7 @@ public class GameManager : MonoBehaviour
 
                 TimeGameplay += Time.deltaTime;
 
-                // Win and move-limit checks are both evaluated in the same frame, so a level can
-                // turn Won and then Lose at once.
+                // The move-limit check runs only when the level is not won in this frame.
                 if (bricksNumber <= 0)
                 {
                     SaveLevel();
@@ -190,7 +189,7 @@ public class GameManager : MonoBehaviour
 
                 // LimitLevel drops by one per paddle hit; the level is lost only after it goes
                 // below zero, so a limit of 10 allows 11 hits.
-                if (LevelsManager.Instance.LimitLevel < 0)
+                else if (LevelsManager.Instance.LimitLevel < 0)
                 {
                     var balls = GameObject.FindGameObjectsWithTag("Ball");
                     foreach (var b in balls)
@@ -198,6 +197,7 @@ public class GameManager : MonoBehaviour
                         Destroy(b);
                     }
                     CurrentGameState = GameState.Lose;
+                    PlayerPrefs.SetInt("CountFailed", PlayerPrefs.GetInt("CountFailed") + 1);
                     if (CP_Manager.Instance)
                         CP_Manager.Instance.PostLevelFailed();
 
@@ -540,6 +540,7 @@ public class GameManager : MonoBehaviour
                         SoundManager.Instance.PlayLoseSound();
                     }
                     CurrentGameState = GameState.Lose;
+                    PlayerPrefs.SetInt("CountFailed", PlayerPrefs.GetInt("CountFailed") + 1);
                     if (CP_Manager.Instance)
                         CP_Manager.Instance.PostLevelFailed();
 

@@ -447,8 +447,8 @@ public class GameManager : MonoBehaviour
                     }
                 }
                 
-                // Each pickup schedules its own 10-second revert; earlier pending reverts are not
-                // cancelled.
+                // Each pickup cancels the pending revert and schedules its own 10-second one.
+                CancelInvoke("ChangeFireBalls");
                 Invoke("ChangeFireBalls", 10);
                 Destroy(col);
                 becomeBrickToTrigger(true);
@@ -549,7 +549,9 @@ public class GameManager : MonoBehaviour
                 }
                 else if (CountBalls >= 1)
                 {
-                    ball = GameObject.FindGameObjectWithTag("Ball");
+                    // The ball just destroyed stays in the scene until the frame ends, so it is
+                    // passed over.
+                    ball = Array.Find(GameObject.FindGameObjectsWithTag("Ball"), b => b != col);
                 }
                 break;
             case "Star":

@@ -92,6 +92,8 @@ namespace UnityEngine
         public static void print(object message) => Console.WriteLine(message);
 
         public void Invoke(string methodName, float time) => Engine.Invokes.Add((this, methodName, Time.time + time));
+
+        public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.target == this && i.method == methodName);
     }
 
     public sealed class Transform : Component

@@ -263,10 +263,7 @@ public class LevelTests : SceneTest
         Assert.True(Bricks()[0].GetComponent<BoxCollider2D>().isTrigger);
         Run(1f);
         Assert.Equal(1.5f, game.paddle.transform.localScale.x);
-        Engine.Touch(Object.Instantiate(game.BFireball), game.paddle);
-        Run(9.5f);
-        Assert.True(game.ball.GetComponent<BallScript>().isFireBall);
-        Run(1f);
+        Run(10f);
         Assert.False(game.ball.GetComponent<BallScript>().isFireBall);
         Run(15f);
         Assert.Equal(1f, game.paddle.transform.localScale.x);

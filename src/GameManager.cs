@@ -618,7 +618,7 @@ public class GameManager : MonoBehaviour
                         var bonusScale = UnityEngine.Random.RandomRange(0, 38);
                         if (bonusScale == 0)
                         {
-                            Instantiate(BScale, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                            Instantiate(BScale, pos, Quaternion.identity);
                         }
                         else
                         {
@@ -635,7 +635,7 @@ public class GameManager : MonoBehaviour
                                     // No fireball pickup is dropped while the ball already burns.
                                     if (!ball.GetComponent<BallScript>().isFireBall)
                                     {
-                                        Instantiate(BFireball, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                                        Instantiate(BFireball, pos, Quaternion.identity);
                                     }
                                 }
                             }
@@ -644,7 +644,7 @@ public class GameManager : MonoBehaviour
                                 var bonusLive = UnityEngine.Random.RandomRange(0, 80);
                                 if (bonusLive == 0)
                                 {
-                                    Instantiate(BLive, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                                    Instantiate(BLive, pos, Quaternion.identity);
                                 }
                             }
 
@@ -671,18 +671,18 @@ public class GameManager : MonoBehaviour
             {
                 if(!ball.GetComponent<BallScript>().isFireBall)
                 {
-                    Instantiate(BFireball, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                    Instantiate(BFireball, pos, Quaternion.identity);
                 }
             }
         } else {
             var bonusScale = UnityEngine.Random.RandomRange(0, 24 / helperBonus);
             if (bonusScale == 0) {
-                Instantiate(BScale, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                Instantiate(BScale, pos, Quaternion.identity);
             } else {
                 var bonusLive = UnityEngine.Random.RandomRange(0, 50);
                 if (bonusLive == 0)
                 {
-                    Instantiate(BLive, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                    Instantiate(BLive, pos, Quaternion.identity);
                 } else {
                     // Multiplying makes stars rarer for helped players: 1 in 10 becomes 1 in 20.
                     var bonusStar = UnityEngine.Random.RandomRange(0, 10 * helperBonus);
@@ -736,7 +736,7 @@ public class GameManager : MonoBehaviour
             {
                 if (!ball.GetComponent<BallScript>().isFireBall)
                 {
-                    Instantiate(BFireball, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                    Instantiate(BFireball, pos, Quaternion.identity);
                 }
             }
         }
@@ -745,14 +745,14 @@ public class GameManager : MonoBehaviour
             var bonusScale = UnityEngine.Random.RandomRange(0, 30);
             if (bonusScale == 0)
             {
-                Instantiate(BScale, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                Instantiate(BScale, pos, Quaternion.identity);
             }
             else
             {
                 var bonusLive = UnityEngine.Random.RandomRange(0, 60);
                 if (bonusLive == 0)
                 {
-                    Instantiate(BLive, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+                    Instantiate(BLive, pos, Quaternion.identity);
                 }
                 else
                 {

@@ -280,9 +280,9 @@ public class GameManager : MonoBehaviour
         // On the last level no progress advances and only the finish event is sent.
         if (LevelsManager.Instance.LevelNumber < maxLevel)
         {
-            // "0" means no target is cached yet for the next level, so it is fetched once and
+            // 0 means no target is cached yet for the next level, so it is fetched once and
             // stored.
-            if (PlayerPrefs.GetInt("TargetLevel" + (LevelsManager.Instance.LevelNumber + 1)).ToString() == "0")
+            if (PlayerPrefs.GetInt("TargetLevel" + (LevelsManager.Instance.LevelNumber + 1)) == 0)
             {
                 var target = LevelsManager.Instance.GetDataLevel(LevelsManager.Instance.LevelNumber + 1);
                 PlayerPrefs.SetInt("TargetLevel" + (LevelsManager.Instance.LevelNumber + 1), target);

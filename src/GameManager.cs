@@ -330,7 +330,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void BallCollider(GameObject col)
     {
-        switch (col.gameObject.tag)
+        switch (col.tag)
         {
             case "Brick":
                 
@@ -376,7 +376,7 @@ public class GameManager : MonoBehaviour
                         Score += 20;
                     }
 
-                    Destroy(col.gameObject);
+                    Destroy(col);
                 }
                 break;
         }
@@ -393,11 +393,11 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void PaddleCollider(GameObject col)
     {
-        switch (col.gameObject.tag)
+        switch (col.tag)
         {
             case "Live":
                 
-                uiManager.CollectBonus(col.gameObject);
+                uiManager.CollectBonus(col);
 
                 break;
             case "Star":
@@ -405,14 +405,14 @@ public class GameManager : MonoBehaviour
                 Score += 100;
                 ShootScorePopup(col.transform.position, 100);
 
-                uiManager.CollectBonus(col.gameObject);
+                uiManager.CollectBonus(col);
 
                 break;
             case "SuperStar":
 
                 ShootScorePopup(col.transform.position, 200);
 
-                uiManager.CollectBonus(col.gameObject);
+                uiManager.CollectBonus(col);
 
                 Score += 200;
 
@@ -526,7 +526,7 @@ public class GameManager : MonoBehaviour
 
     public void FloorCollider(GameObject col)
     {
-        switch (col.gameObject.tag)
+        switch (col.tag)
         {
             case "Ball":
                 // The floor destroys any object that reaches it; for balls the count decides

@@ -58,11 +58,11 @@ public class IAPManager : MonoBehaviour
         // Toggles the store panel open or closed.
         if (_IapStore.active)
         {
-            _IapStore.gameObject.SetActive(false);
+            _IapStore.SetActive(false);
         }
         else
         {
-            _IapStore.gameObject.SetActive(true);
+            _IapStore.SetActive(true);
         }
     }
 
@@ -201,7 +201,7 @@ public class IAPManager : MonoBehaviour
     /// </summary>
     public void UpdateGold(int sum)
     {
-        PlayerPrefs.SetInt("Gold", (PlayerPrefs.GetInt("Gold") + sum));
+        PlayerPrefs.SetInt("Gold", PlayerPrefs.GetInt("Gold") + sum);
         _gold += sum;
     }
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
 
         internal override bool Gone => destroyed;
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
         public bool active => activeSelf;
         public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
